@@ -10,7 +10,7 @@ namespace LS3ServerLib
 		{
 			var foo = IPGlobalProperties.GetIPGlobalProperties()
 			.GetActiveTcpConnections()
-			.SingleOrDefault(x => x.LocalEndPoint.Equals(tcpClient.Client.LocalEndPoint));
+			.SingleOrDefault(x => x.LocalEndPoint.Equals(tcpClient.Client.LocalEndPoint) && x.RemoteEndPoint.Equals(tcpClient.Client.RemoteEndPoint));
 			return foo == null ? TcpState.Unknown : foo.State;
 
 		}

@@ -88,6 +88,12 @@ namespace LS3ServerLib.Tests
 				TcpClient server = listener.AcceptTcpClient();
 				Assert.True(client.IsConnected());
 				Assert.Equal(TcpState.Established, client.GetState());
+				using (TcpClient second = new TcpClient())
+				{
+					second.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+					listener.AcceptTcpClient().Close();
+					Assert.Equal(TcpState.Established, server.GetState());
+				}
 
 				server.Close();
 				Assert.False(client.IsConnected());
