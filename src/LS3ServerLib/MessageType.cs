@@ -3,7 +3,7 @@ namespace LS3ServerLib
 	public enum MessageType : byte
 	{
 		Unknown = 0,
-		TestMessge,
+		TestMessage,
 		ServerVersion,
 		ClientVersion,
 		ServerShutdown,

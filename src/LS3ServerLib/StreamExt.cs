@@ -4,7 +4,7 @@ using System;
 
 namespace LS3ServerLib
 {
-	public static class ScreamExt
+	public static class StreamExt
 	{
 		private const int ReadChunkSize = 81920;
 		public static IEnumerator ReadRawMessageEnumerator(this Stream stream, Action<Message> OnMessage)
