@@ -8,10 +8,10 @@ namespace LS3ServerLib
 	{
 		public static TcpState GetState(this TcpClient tcpClient)
 		{
-			var foo = IPGlobalProperties.GetIPGlobalProperties()
+			var connection = IPGlobalProperties.GetIPGlobalProperties()
 			.GetActiveTcpConnections()
 			.SingleOrDefault(x => x.LocalEndPoint.Equals(tcpClient.Client.LocalEndPoint) && x.RemoteEndPoint.Equals(tcpClient.Client.RemoteEndPoint));
-			return foo == null ? TcpState.Unknown : foo.State;
+			return connection == null ? TcpState.Unknown : connection.State;
 
 		}
 
